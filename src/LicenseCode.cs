@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Snap7;
-using ATDriverInterface;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Management;
@@ -15,5 +14,6 @@ namespace S7EthernetClient
         OK = 0,//授权正常
         NOTFOUND = 1,//授权文件不存在
         FAIL = 2,//授权文件错误
+        INCORECTKEY = 3,//serial key not accepted
     }
 }
