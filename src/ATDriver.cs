@@ -2233,26 +2233,32 @@ namespace S7EthernetClient
                                         TagDetail[0] = Convert.ToInt16(sendPack.TagAddress.Split('[')[0].Substring(2));
                                         TagDetail[1] = Convert.ToInt16(sendPack.TagAddress.Split('[')[1].Split(']')[0]);
                                         TagDetail[2] = Convert.ToInt16(sendPack.TagAddress.Split('.')[1]);
-                                        GetDevice(sendPack.DeviceID).S7Client.DBRead(TagDetail[0], TagDetail[1], 1, byteData); //read object data
+                                        if (GetDevice(sendPack.DeviceID).S7Client.DBRead(TagDetail[0], TagDetail[1], 1, byteData) != 0) //read object data
+                                            return "Bad";
                                     }
                                     else if (sendPack.TagAddress.Contains("MB"))
                                     {
                                         TagDetail[1] = Convert.ToInt16(sendPack.TagAddress.Split('[')[1].Split(']')[0]);
                                         TagDetail[2] = Convert.ToInt16(sendPack.TagAddress.Split('.')[1]);
-                                        GetDevice(sendPack.DeviceID).S7Client.MBRead(TagDetail[1], 1, byteData); //read object data
+                                        if (GetDevice(sendPack.DeviceID).S7Client.MBRead(TagDetail[1], 1, byteData) != 0) //read object data
+                                            return "Bad";
                                     }
                                     else if (sendPack.TagAddress.Contains("IB"))
                                     {
                                         TagDetail[1] = Convert.ToInt16(sendPack.TagAddress.Split('[')[1].Split(']')[0]);
                                         TagDetail[2] = Convert.ToInt16(sendPack.TagAddress.Split('.')[1]);
-                                        GetDevice(sendPack.DeviceID).S7Client.EBRead(TagDetail[1], 1, byteData); //read object data
+                                        if (GetDevice(sendPack.DeviceID).S7Client.EBRead(TagDetail[1], 1, byteData) != 0) //read object data
+                                            return "Bad";
                                     }
                                     else if (sendPack.TagAddress.Contains("QB"))
                                     {
                                         TagDetail[1] = Convert.ToInt16(sendPack.TagAddress.Split('[')[1].Split(']')[0]);
                                         TagDetail[2] = Convert.ToInt16(sendPack.TagAddress.Split('.')[1]);
-                                        GetDevice(sendPack.DeviceID).S7Client.ABRead(TagDetail[1], 1, byteData); //read object data
+                                        if (GetDevice(sendPack.DeviceID).S7Client.ABRead(TagDetail[1], 1, byteData) != 0) //read object data
+                                            return "Bad";
                                     }
+                                    else
+                                        return "Bad";
                                     // Only the exact texts "0", "false", "1" and "true" are
                                     // accepted. "True", "on" or an empty value returns "Wrong
                                     // Value to Write" before anything is written.
@@ -2335,6 +2341,8 @@ namespace S7EthernetClient
                                         if (GetDevice(sendPack.DeviceID).S7Client.ABWrite(TagDetail[1], 1, byteData) != 0)
                                             return "Bad";
                                     }
+                                    else
+                                        return "Bad";
                                 }
                                 catch
                                 {
@@ -2377,6 +2385,8 @@ namespace S7EthernetClient
                                         if (GetDevice(sendPack.DeviceID).S7Client.ABWrite(TagDetail[1], 2, byteData) != 0)
                                             return "Bad";
                                     }
+                                    else
+                                        return "Bad";
                                 }
                                 catch
                                 {
@@ -2418,6 +2428,8 @@ namespace S7EthernetClient
                                         if (GetDevice(sendPack.DeviceID).S7Client.ABWrite(TagDetail[1], 4, byteData) != 0)
                                             return "Bad";
                                     }
+                                    else
+                                        return "Bad";
                                 }
                                 catch
                                 {
@@ -2458,6 +2470,8 @@ namespace S7EthernetClient
                                         if (GetDevice(sendPack.DeviceID).S7Client.ABWrite(TagDetail[1], 4, byteData) != 0)
                                             return "Bad";
                                     }
+                                    else
+                                        return "Bad";
                                 }
                                 catch
                                 {
@@ -2501,6 +2515,8 @@ namespace S7EthernetClient
                                         if (GetDevice(sendPack.DeviceID).S7Client.ABWrite(TagDetail[1], 4, byteData) != 0)
                                             return "Bad";
                                     }
+                                    else
+                                        return "Bad";
                                 }
                                 catch
                                 {

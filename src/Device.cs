@@ -55,7 +55,7 @@ namespace S7EthernetClient
 
         public void Dispose()
         {
-
+            Disconnect();
         }
     }
 }

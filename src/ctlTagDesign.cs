@@ -146,6 +146,9 @@ namespace S7EthernetClient
                             if (!textBox2.Text.Substring(0, 2).Contains("DB"))
                                 if (textBox2.Text.Split('[')[0].Length > 2)
                                 { MessageBox.Show("Wrong S7 Memory Address", "QUADANIX"); return "Wrong"; }
+                            if (textBox2.Text.Substring(0, 2).Contains("DB"))
+                                j = Convert.ToInt16(textBox2.Text.Split('[')[0].Substring(2));
+                            j = Convert.ToInt16(textBox2.Text.Split('[')[1].Split(']')[0]);
                             return "Bit";
                         }
                         catch

@@ -139,6 +139,30 @@ namespace S7EthernetClient.Tests
             Assert.Equal("Bool", driver.TagTypeDesignMode);
         }
 
+        [Theory]
+        [InlineData("DBx[0].6")]
+        [InlineData("MB[x].2")]
+        public void Tag_Check_warns_and_keeps_Apply_disabled_for_a_bit_address_with_a_wrong_number(string address)
+        {
+            ATDriver driver = new ATDriver { TagAddressDesignMode = "MB[0].1", TagTypeDesignMode = "Bool" };
+            UserControl control = driver.ctlTagDesign;
+            using (Show(control))
+            using (Timer closer = new Timer { Interval = 100 })
+            {
+                bool warned = false;
+                closer.Tick += (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "QUADANIX");
+                    if (box != null) { warned = true; box.Close(); }
+                };
+                closer.Start();
+                Find<TextBox>(control, "textBox2").Text = address;
+                Find<Button>(control, "button2").PerformClick();
+                Assert.True(warned);
+                Assert.False(Find<Button>(control, "button1").Enabled);
+            }
+        }
+
         [Fact]
         public void Tag_Check_keeps_Apply_disabled_for_a_bit_address_with_a_byte_type()
         {

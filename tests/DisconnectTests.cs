@@ -17,5 +17,14 @@ namespace S7EthernetClient.Tests
             for (int i = 0; i < 11; i++) Assert.Null(driver.Read());
             Assert.Equal("7", TestPlc.Read(driver, "MB[5]", "Byte"));
         }
+
+        [Fact]
+        public void Disposing_a_device_closes_its_connection()
+        {
+            Device device = new Device(TestPlc.DeviceID(Ip, 10));
+            device.Connect();
+            using (device) Assert.True(device.S7Client.Connected());
+            Assert.False(device.S7Client.Connected());
+        }
     }
 }
