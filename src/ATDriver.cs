@@ -14,8 +14,8 @@ namespace S7EthernetClient
         protected string _ChannelAddress = "";
         protected string _ChannelName;
         protected string _DeviceName;
-        protected string _chuoi;
-        protected string _block;
+        protected string _Ranges;
+        protected string _CountTimes;
         protected string _DeviceIP;
         protected string _Rack;
         protected string _Slot;
@@ -2205,10 +2205,10 @@ namespace S7EthernetClient
                 // GetDevice may create and connect a device for an unseen DeviceID, so a write can
                 // be the first use of a connection. Write never changes BadCount, so failed writes
                 // alone never lead to a reconnect.
-                Device deviceBlock = GetDevice(sendPack.DeviceID);
-                if (deviceBlock != null)
+                Device dev = GetDevice(sendPack.DeviceID);
+                if (dev != null)
                 {
-                    S7Client S7client = deviceBlock.S7Client;
+                    S7Client S7client = dev.S7Client;
                     if (S7client != null)
                     {
                         // A missing device, a missing client and a closed connection all end in
@@ -2653,8 +2653,8 @@ namespace S7EthernetClient
         /// </summary>
         public string DeviceID
         {
-            get { return _DeviceIP + "|" + _Rack + "|" + _Slot + "|" + _block + "|" + _chuoi; }
-            set { _DeviceIP = value.Split('|')[0]; _Rack = value.Split('|')[1]; _Slot = value.Split('|')[2]; _block = value.Split('|')[3]; _chuoi = value.Split('|')[4]; }
+            get { return _DeviceIP + "|" + _Rack + "|" + _Slot + "|" + _CountTimes + "|" + _Ranges; }
+            set { _DeviceIP = value.Split('|')[0]; _Rack = value.Split('|')[1]; _Slot = value.Split('|')[2]; _CountTimes = value.Split('|')[3]; _Ranges = value.Split('|')[4]; }
         }
 
         public string TagName
