@@ -43,7 +43,7 @@ namespace S7EthernetClient
             myDriver = d;
         }
 
-        private void ctlTagAddressDesignMode_Load(object sender, EventArgs e)
+        private void ctlTagDesign_Load(object sender, EventArgs e)
         {
             try
             {
@@ -209,13 +209,11 @@ namespace S7EthernetClient
         {
             try
             {
-                if (e.KeyChar == (char)13)
+                if (e.KeyChar == (char)Keys.Enter)
                 {
-                    object sender1 = new object();
-                    EventArgs e1 = new EventArgs();
-                    button1_Click(sender1, e1);
+                    button1_Click(sender, e);
                 }
-                else if (e.KeyChar == (char)27)
+                else if (e.KeyChar == (char)Keys.Escape)
                 {
                     this.Parent.Dispose();
                     return;
@@ -384,7 +382,7 @@ namespace S7EthernetClient
             this.Controls.Add(this.groupBox1);
             this.Name = "ctlTagDesign";
             this.Size = new System.Drawing.Size(605, 217);
-            this.Load += new System.EventHandler(this.ctlTagAddressDesignMode_Load);
+            this.Load += new System.EventHandler(this.ctlTagDesign_Load);
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             this.ResumeLayout(false);
